@@ -1,0 +1,27 @@
+using UnityEngine;
+using System;
+
+public class AdPayCallback : MonoBehaviour
+{
+	private Action<string> callback;
+	private static AdPayCallback mInstance;
+
+	public static AdPayCallback Instance {
+		get{ return mInstance;}
+	}
+
+	void Awake() {
+		Debug.Log ("+++AdPayCallback Awake: ");
+		mInstance = this;
+		DontDestroyOnLoad (this.gameObject );
+	}
+
+	public void SetCallback(Action<string> action) {
+		callback = action;
+		// In debug mode the callback runs at once with the last pay string, without any real
+		// payment result.
+		if (Adunion4Unity.Instance.isDebug) {
+			callback(Adunion4Unity.Instance.debugPayStr);
+		}
+	}
+}
