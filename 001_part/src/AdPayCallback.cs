@@ -24,4 +24,12 @@ public class AdPayCallback : MonoBehaviour
 			callback(Adunion4Unity.Instance.debugPayStr);
 		}
 	}
+
+	// The pay SDK's answer ("1" paid) reaches this method, as AdVedioCallBack.handleResult for videos.
+	public void handleResult(string result) {
+		Debug.Log ("+++AdPayCallback handleResult: "+result);
+		if (callback != null) {
+			callback(result);
+		}
+	}
 }
