@@ -14,6 +14,7 @@ public static class HostExample
 {
 	public static void Main()
 	{
+		Adunion4Unity.Instance.CloseBanner();
 		Host.Frame();
 		string line;
 		while ((line = Console.ReadLine()) != null)
