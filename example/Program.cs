@@ -14,6 +14,9 @@ public static class HostExample
 {
 	public static void Main()
 	{
+		// The engine services that the scene holds at start.
+		_ = GameEngineGameCenter.Instance;
+		_ = GameEngineInAppPurchase.Instance;
 		Host.Frame();
 		string line;
 		while ((line = Console.ReadLine()) != null)

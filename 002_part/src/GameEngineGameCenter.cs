@@ -56,7 +56,16 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter> {
 	public static event System.Action OnLeaderboardScoresChanged;
 
 	void Start() {
-		
+		PlayGamesPlatform.Activate();
+		Social.localUser.Authenticate((bool success) => {});
+		if (amazonGameCircleManagerPrefab != null) {
+			amazonGameCircleManager = (GameCircleManager) Instantiate(amazonGameCircleManagerPrefab);
+			amazonGameCircleManager.serviceNotReadyEvent += AmazonGameCircleServiceNotReadyHandler;
+			amazonGameCircleManager.serviceReadyEvent += AmazonGameCircleServiceReadyHandler;
+			amazonGameCircleManager.requestScoreForPlayerCompletedEvent += OnAmazonRequestScoreForPlayerCompleted;
+			amazonGameCircleManager.submitScoreSucceededEvent += AmazonGameCircleSubmitScoreSucceeded;
+			amazonGameCircleManager.submitScoreFailedEvent += AmazonGameCircleSubmitScoreFailed;
+		}
 	}
 	
 	public void ShowLeaderboard(string leaderboardID) {

@@ -265,6 +265,11 @@ namespace UnityEngine
 			PlayerPrefs.values.Clear();
 			com.offsdkcallnov.UnityCallOffNov.iconShown = false;
 			paycom.paynovoff.PayCallNovOff.nextPaid = false;
+			Social.Active = null;
+			GooglePlayGames.PlayGamesPlatform.Reset();
+			Prime31.GoogleIAB.owned.Clear();
+			Prime31.GoogleIAB.nextPaid = Prime31.GoogleIAB.verifySignatures = false;
+			GameCircleManager.best.Clear();
 			Time.time = Time.realtimeSinceStartup = 0;
 		}
 
