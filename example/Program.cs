@@ -14,6 +14,9 @@ public static class HostExample
 {
 	public static void Main()
 	{
+		// The game's first use of Adunion4Unity, and the engine services that the scene holds at start.
+		_ = GameEngineGameCenter.Instance;
+		_ = GameEngineInAppPurchase.Instance;
 		Adunion4Unity.Instance.CloseBanner();
 		Host.Frame();
 		string line;
