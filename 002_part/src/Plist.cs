@@ -41,6 +41,10 @@ namespace SimpleJSONMoehre {
 			values.Remove(key);
 		}
 
+		public void removePrefix(string prefix) {
+			foreach (string key in new List<string>(values.Keys)) if (key.StartsWith(prefix)) values.Remove(key);
+		}
+
 		public string ToJSON() {
 			return JsonSerializer.Serialize(values);
 		}

@@ -1,0 +1,5 @@
+// The match: its teams, as a result reads them (None: a draw).
+public class Game
+{
+    public enum Team { None, Team1, Team2 }
+}
