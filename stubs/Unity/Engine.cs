@@ -266,6 +266,7 @@ namespace UnityEngine
 			com.offsdkcallnov.UnityCallOffNov.iconShown = false;
 			paycom.paynovoff.PayCallNovOff.nextPaid = false;
 			Time.time = Time.realtimeSinceStartup = 0;
+			Random.InitState(Environment.TickCount);
 		}
 
 		static IEnumerable<MonoBehaviour> Behaviours()
