@@ -14,6 +14,7 @@ public static class HostExample
 {
 	public static void Main()
 	{
+		Scene.Build();
 		Host.Frame();
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -119,6 +120,8 @@ public static class HostExample
 	/// <summary>Prints the shown menu's name, then each active Text as "NAME: text".</summary>
 	static void Show()
 	{
+		MenuManager manager = GameObject.Find("MenuManager")?.GetComponent<MenuManager>();
+		if (manager != null) Host.Print("menu: " + manager.shownMenu.name);
 		foreach (GameObject go in Host.Scene().Where(g => g.activeInHierarchy))
 		{
 			UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
