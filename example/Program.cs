@@ -117,7 +117,7 @@ public static class HostExample
 		return value.GetType().Name + " { " + string.Join(", ", value.GetType().GetFields().Select(f => f.Name + " = " + Format(f.GetValue(value)))) + " }";
 	}
 
-	/// <summary>Prints the shown menu's name, then each active Text as "NAME: text".</summary>
+	/// <summary>Prints the shown menu's name, then each active Text as "NAME: text" and Image with a named sprite as "NAME: [sprite]".</summary>
 	static void Show()
 	{
 		MenuManager manager = GameObject.Find("MenuManager")?.GetComponent<MenuManager>();
@@ -126,6 +126,8 @@ public static class HostExample
 		{
 			UnityEngine.UI.Text text = go.GetComponent<UnityEngine.UI.Text>();
 			if (text != null && text.enabled) Host.Print(go.name + ": " + text.text);
+			UnityEngine.UI.Image image = go.GetComponent<UnityEngine.UI.Image>();
+			if (image != null && image.enabled && image.sprite?.name != null) Host.Print(go.name + ": [" + image.sprite.name + "]");
 		}
 	}
 }

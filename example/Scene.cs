@@ -11,8 +11,7 @@ public static class Scene
 	public static void Build()
 	{
 		MenuManager manager = Make(null, "MenuManager").gameObject.AddComponent<MenuManager>();
-		Hidden("menuGameModeSelect").AddComponent<Menu>();
-		Hidden("menuGameSettings").AddComponent<Menu>();
+		Menu[] menus = { Hidden("menuGameModeSelect").AddComponent<Menu>(), Hidden("menuGameSettings").AddComponent<Menu>() };
 		Transform prefabs = Hidden("prefabs").transform;
 
 		Transform node = Make(prefabs, "prefabSeasonNode");
@@ -62,6 +61,7 @@ public static class Scene
 		menu.panelSeasonResetButton.onClick.AddListener(menu.OnResetSeason);
 		menu.scrollViewSeasonInfo.onSubmit.AddListener(menu.OnSeasonInfoSubmit);
 		menu.scrollViewTeams.onSubmit.AddListener(menu.OnTeamSelectSubmit);
+		foreach (Menu other in menus) Make(other.transform, "buttonSeasonMenu:B").GetComponent<Button>().onClick.AddListener(() => manager.ShowMenu(menu));
 
 		GameEngineSingleton<PlayerProfile>.Instance.selectedGameModeDefinition = GameEngineSingleton<PlayerProfile>.Instance.gameModeDefinitions.First(g => g.seasonsMenuTitle == "SEASONS");
 		manager.ShowMenu(menu);

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 // A scroller that snaps to one page at a time; its pages are the active children of content.
 public class GameEngineSnapScrollView : Selectable, ISubmitHandler {
 	public Transform content;
-	public int currentPage;
 	public UnityEvent onSubmit = new UnityEvent();
 	public event Action<int, Transform> onPageChange;
 	private List<Transform> pages = new List<Transform>();
@@ -31,9 +30,9 @@ public class GameEngineSnapScrollView : Selectable, ISubmitHandler {
 		if (pages.Count == 0) {
 			return;
 		}
-		currentPage = Math.Max(0, Math.Min(index, pages.Count - 1));
+		index = Math.Max(0, Math.Min(index, pages.Count - 1));
 		if (onPageChange != null) {
-			onPageChange(currentPage, pages[currentPage]);
+			onPageChange(index, pages[index]);
 		}
 	}
 

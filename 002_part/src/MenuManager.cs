@@ -7,6 +7,9 @@ public class MenuManager : MonoBehaviour {
 	public List<Menu> menusBelow = new List<Menu>();
 
 	public void ShowMenu(Menu menu) {
+		while (menusBelow.Count > 0) {
+			CloseMenu(shownMenu);
+		}
 		if (shownMenu != null) {
 			shownMenu.gameObject.SetActive(false);
 		}

@@ -20,9 +20,9 @@ public class PanelTeamNode : MonoBehaviour {
 		});
 	}
 
-	public void UpdateWatchVideo(bool checkLocked, bool refresh) {
+	public void UpdateWatchVideo(bool immediate, bool animated) {
 		labelTeamName.text = teamDefinition.nameTeam;
 		imageTeamLogo.sprite = teamDefinition.logo;
-		buttonWatchVideo.gameObject.SetActive(teamDefinition.RequiresVideoWatchToUnlock(checkLocked, refresh));
+		buttonWatchVideo.gameObject.SetActive(teamDefinition.RequiresVideoWatchToUnlock(true, false));
 	}
 }
