@@ -8,23 +8,25 @@ using Xunit;
 public class SeasonScreenTests
 {
 	MenuGameModeSeason menu;
-	static PlayerProfile PP { get { return PlayerProfile.Instance; } }
+	static PlayerProfile PP => PlayerProfile.Instance;
 
-	StringWriter Open()
+	StringWriter Open(params string[] commands)
 	{
 		StringWriter log = World.Fresh();
 		UnityEngine.Random.InitState(7);
 		Scene.Build();
 		Host.Frame();
 		menu = GameObject.Find("MenuGameModeSeason").GetComponent<MenuGameModeSeason>();
+		World.Do(commands);
 		return log;
 	}
 
-	static string T(string name) { return GameObject.Find(name).GetComponent<Text>().text; }
-	static string[] All(string name) { return Host.Scene().Where(g => g.activeInHierarchy && g.name == name).Select(g => g.GetComponent<Text>().text).ToArray(); }
-	static string Shown() { return GameObject.Find("MenuManager").GetComponent<MenuManager>().shownMenu.name; }
-	bool Next() { return menu.buttonNext.interactable; }
-	void Play(params int[] results) { foreach (int r in results) World.Do("call MenuGameModeSeason Simulate " + r); }
+	static string T(string name) => GameObject.Find(name).GetComponent<Text>().text;
+	static string[] All(string name) => Host.Scene().Where(g => g.activeInHierarchy && g.name == name).Select(g => g.GetComponent<Text>().text).ToArray();
+	static string Shown() => GameObject.Find("MenuManager").GetComponent<MenuManager>().shownMenu.name;
+	bool Next() => menu.buttonNext.interactable;
+	static void Play(params int[] results) { foreach (int r in results) World.Do("call MenuGameModeSeason Simulate " + r); }
+	const string Sixth = "call scrollViewTeams ScrollTo 6";
 
 	[Fact]
 	public void C1_OpenListsTheGameModesSeasonsAndSelectsTheLastPlayed()
@@ -44,19 +46,14 @@ public class SeasonScreenTests
 	}
 
 	[Fact]
-	public void C2_C3_ASeasonShowsItsPageAndNextNeedsUnlockedSeasonAndTeam()
+	public void C2_ASeasonShowsItsUnlockTeamOrStatsPage()
 	{
-		Open();
-		Assert.True(Next());
-		World.Do("call scrollViewSeasons ScrollTo 1");
+		Open("call scrollViewSeasons ScrollTo 1");
 		Assert.Equal("WATCH 2 VIDEOS TO UNLOCK THIS SEASON", T("labelWatchVideosLeft"));
-		Assert.False(Next());
 		World.Do("call scrollViewSeasons ScrollTo 2");
 		Assert.Equal(new[] { "Belgium", "England", "France", "Germany", "Italy", "Netherlands", "Portugal", "Spain" }, All("labelTeamName"));
 		Assert.Single(All("labelWatchVideo"));
-		World.Do("call scrollViewTeams ScrollTo 5");
-		Assert.False(Next());
-		World.Do("call scrollViewTeams ScrollTo 6", "click buttonNext", "call scrollViewSeasons ScrollTo 0", "call scrollViewSeasons ScrollTo 2");
+		World.Do(Sixth, "click buttonNext", "call scrollViewSeasons ScrollTo 0", "call scrollViewSeasons ScrollTo 2");
 		Assert.Equal("ACTIVE SEASON", T("labelTeamOrStatsBig"));
 		Assert.Equal("Round 1 / 7", T("labelSeasonInfoStat"));
 		Assert.Equal("Rank 7 , 0 points", T("labelSeasonInfoTeamLeftStat"));
@@ -64,10 +61,20 @@ public class SeasonScreenTests
 	}
 
 	[Fact]
-	public void C4_NextStartsTheSeasonThenGoesToTheMatch()
+	public void C3_NextNeedsAnUnlockedSeasonAndTeam()
 	{
 		Open();
-		World.Do("call scrollViewTeams ScrollTo 6", "click buttonNext");
+		Assert.True(Next());
+		World.Do("call scrollViewSeasons ScrollTo 1");
+		Assert.False(Next());
+		World.Do("call scrollViewSeasons ScrollTo 2", "call scrollViewTeams ScrollTo 5");
+		Assert.False(Next());
+	}
+
+	[Fact]
+	public void C4_NextStartsTheSeasonThenGoesToTheMatch()
+	{
+		Open(Sixth, "click buttonNext");
 		SeasonDefinition s = menu.selectedSeason;
 		Assert.True(PP.IsSeasonRunning(s));
 		Assert.Equal("France", PP.GetTeamByUniqueId(PP.GetSeasonTeam(s, PP.selectedGameModeDefinition)).nameTeam);
@@ -81,12 +88,9 @@ public class SeasonScreenTests
 	}
 
 	[Fact]
-	public void C5_C11_BackShowsTheGameModeSelectAndOptionsClicks()
+	public void C5_BackShowsTheGameModeSelect()
 	{
-		StringWriter log = Open();
-		World.Do("click buttonOptions");
-		Assert.Contains("[audio] click", log.ToString());
-		World.Do("click buttonBack");
+		Open("click buttonBack");
 		Assert.Equal("menuGameModeSelect", Shown());
 		Assert.Null(GameObject.Find("MenuGameModeSeason"));
 	}
@@ -94,8 +98,7 @@ public class SeasonScreenTests
 	[Fact]
 	public void C6_ResetAsksThenClearsARunningSeasonBackToTeamSelect()
 	{
-		Open();
-		World.Do("call scrollViewTeams ScrollTo 6", "click buttonNext");
+		Open(Sixth, "click buttonNext");
 		Play(1);
 		World.Do("click panelSeasonResetButton");
 		Assert.Equal("RESET SEASON", T("labelHeader"));
@@ -111,16 +114,20 @@ public class SeasonScreenTests
 	}
 
 	[Fact]
-	public void C7_C8_VideosUnlockASeasonAndATeam()
+	public void C7_VideosUnlockASeason()
 	{
-		StringWriter log = Open();
-		World.Do("call scrollViewSeasons ScrollTo 1", "click panelSeasonUnlockByVideoButton", "wait 1");
+		StringWriter log = Open("call scrollViewSeasons ScrollTo 1", "click panelSeasonUnlockByVideoButton", "wait 1");
 		Assert.Contains("video 18", log.ToString());
 		Assert.Equal("WATCH 1 VIDEO TO UNLOCK THIS SEASON", T("labelWatchVideosLeft"));
 		World.Do("click panelSeasonUnlockByVideoButton", "wait 1");
 		Assert.Equal("TEAM", T("labelTeamOrStatsBig"));
 		Assert.Equal(4, All("labelTeamName").Length);
-		World.Do("call scrollViewSeasons ScrollTo 2", "call scrollViewTeams ScrollTo 5", "click buttonWatchVideo");
+	}
+
+	[Fact]
+	public void C8_AVideoUnlocksATeam()
+	{
+		Open("call scrollViewSeasons ScrollTo 2", "call scrollViewTeams ScrollTo 5", "click buttonWatchVideo");
 		Assert.Empty(All("labelWatchVideo"));
 		Assert.True(Next());
 	}
@@ -128,8 +135,7 @@ public class SeasonScreenTests
 	[Fact]
 	public void C9_MatchesFillTableAndBracketToTheTrophy()
 	{
-		Open();
-		World.Do("call scrollViewTeams ScrollTo 6", "click buttonNext");
+		Open(Sixth, "click buttonNext");
 		Play(1);
 		Assert.Equal("Round 2 / 3", T("labelSeasonInfoStat"));
 		Assert.EndsWith(", 3 points", T("labelSeasonInfoTeamLeftStat"));
@@ -151,14 +157,13 @@ public class SeasonScreenTests
 	[Fact]
 	public void C9_BestOfThreeAndKnockedOut()
 	{
-		Open();
-		World.Do("call scrollViewSeasons ScrollTo 2", "call scrollViewTeams ScrollTo 2", "click buttonNext");
+		Open("call scrollViewSeasons ScrollTo 2", "call scrollViewTeams ScrollTo 2", "click buttonNext");
 		Play(1, 1, 1, 1, 1, 1, 1, 1, 2, 1);
 		Assert.Contains("2 : 1(3-0, 0-3, 3-0)", All("labelScore"));
 		Play(2, 0, 2);
 		Assert.Equal("FINALIST", T("labelSeasonCompleteResult"));
 		Assert.Equal(menu.spriteTrophySilver, menu.imageSeasonCompleteTrophy.sprite);
-		World.Do("call scrollViewSeasons ScrollTo 0", "call scrollViewTeams ScrollTo 6", "click buttonNext");
+		World.Do("call scrollViewSeasons ScrollTo 0", Sixth, "click buttonNext");
 		Play(1, 1, 1, 2);
 		Assert.Equal("ROUND OF 16", T("labelSeasonCompleteResult"));
 		Assert.Null(GameObject.Find("imageSeasonCompleteTrophy"));
@@ -168,12 +173,17 @@ public class SeasonScreenTests
 	[Fact]
 	public void C10_SubmitPressesTheShownPagesButton()
 	{
-		Open();
-		World.Do("call scrollViewSeasons ScrollTo 1", "click scrollViewSeasonInfo", "wait 1");
+		Open("call scrollViewSeasons ScrollTo 1", "click scrollViewSeasonInfo", "wait 1");
 		Assert.Equal("WATCH 1 VIDEO TO UNLOCK THIS SEASON", T("labelWatchVideosLeft"));
 		World.Do("call scrollViewSeasons ScrollTo 2", "call scrollViewTeams ScrollTo 5", "click scrollViewTeams");
 		Assert.True(Next());
 		World.Do("click buttonNext", "call scrollViewSeasonInfo ScrollTo 3", "click scrollViewSeasonInfo");
 		Assert.Equal("RESET SEASON", T("labelHeader"));
+	}
+
+	[Fact]
+	public void C11_OptionsPlaysTheClick()
+	{
+		Assert.Contains("[audio] click", Open("click buttonOptions").ToString());
 	}
 }
