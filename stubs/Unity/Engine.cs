@@ -271,7 +271,7 @@ namespace UnityEngine
 			Prime31.GoogleIAB.nextPaid = Prime31.GoogleIAB.verifySignatures = false;
 			GameCircleManager.best.Clear();
 			Time.time = Time.realtimeSinceStartup = 0;
-			Random.InitState(Environment.TickCount);
+			Random.InitState(1);
 		}
 
 		static IEnumerable<MonoBehaviour> Behaviours()
