@@ -37,10 +37,6 @@ namespace SimpleJSONMoehre {
 			values[key] = value;
 		}
 
-		public void remove(string key) {
-			values.Remove(key);
-		}
-
 		public void removePrefix(string prefix) {
 			foreach (string key in new List<string>(values.Keys)) if (key.StartsWith(prefix)) values.Remove(key);
 		}

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal AndroidJavaObject(object target) { this.target = target; type = target?.GetType(); }
 
 		public T Call<T>(string methodName, params object[] args) { return (T)Wrap(Invoke(methodName, args), typeof(T)); }
-		public void Call(string methodName, params object[] args) { Invoke(methodName, args); }
 		public T CallStatic<T>(string methodName, params object[] args) { return (T)Wrap(Invoke(methodName, args), typeof(T)); }
 		public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args); }
 

@@ -82,17 +82,13 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject.transform; } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Transform : Component, IEnumerable
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		public Transform parent { get; private set; }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays = true)
@@ -167,7 +163,6 @@ namespace UnityEngine
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
-		public static int frameCount { get; internal set; }
 	}
 
 	public static class PlayerPrefs
@@ -222,7 +217,6 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			Time.frameCount++;
 			Time.deltaTime = frameSeconds;
 			Time.time += frameSeconds;
 			Time.realtimeSinceStartup += frameSeconds;
