@@ -1,5 +1,5 @@
 // The host example: does Unity's part and no more. It builds the scene, then reads commands from
-// standard input (call, click, touch, wait, show; see README.md) and runs one frame after each.
+// standard input (call, click, touch, wait, pause, show; see README.md) and runs one frame after each.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,6 +49,9 @@ public static class HostExample
 			case "wait":
 				Host.Run(Number(words[1]));
 				return;
+			case "pause":
+				Host.Pause();
+				break;
 			case "show":
 				Show();
 				break;
@@ -60,10 +63,10 @@ public static class HostExample
 
 	static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
 
-	/// <summary>Calls METHOD on a GameObject's first component that has it, or on a class (static, or its Instance).</summary>
+	/// <summary>Calls public METHOD on a GameObject's first component that has it, or on a class (static, or its Instance).</summary>
 	static void Call(string targetName, string methodName, string[] args)
 	{
-		const BindingFlags any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+		const BindingFlags any = BindingFlags.Public | BindingFlags.FlattenHierarchy;
 		object target = null;
 		Type type = null;
 		GameObject go = GameObject.Find(targetName);

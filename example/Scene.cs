@@ -96,10 +96,10 @@ public static class Scene
 		return scroll;
 	}
 
-	// The object named name under root, else anywhere in the scene.
+	// The object named name under root, else anywhere in the scene (inactive ones too).
 	static GameObject Find(Component root, string name)
 	{
-		return root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).Concat(Host.Scene()).FirstOrDefault(g => g.name == name);
+		return Host.Tree(root.gameObject).Concat(Host.Scene()).FirstOrDefault(g => g.name == name);
 	}
 
 	// Fills each empty public field that the inspector shows with the object named after it (a sprite is made).

@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plugin (Google's sign-in and leaderboard service, not rebuilt): the
-// host's account signs in; scores go to an in-memory board per leaderboard; UIs print.
+// host's account signs in; each leaderboard keeps each player's best score, in memory; UIs print.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +34,8 @@ namespace GooglePlayGames
 		public static void Activate() { Social.Active = Instance; }
 
 		readonly Player user = new Player();
-		readonly Dictionary<string, List<Player>> boards = new Dictionary<string, List<Player>>();
+		// Each leaderboard: each player's best score, by player id.
+		readonly Dictionary<string, Dictionary<string, long>> boards = new Dictionary<string, Dictionary<string, long>>();
 		readonly Dictionary<string, double> achievements = new Dictionary<string, double>();
 		public ILocalUser localUser => user;
 
@@ -60,8 +61,8 @@ namespace GooglePlayGames
 		{
 			if (user.authenticated)
 			{
-				if (!boards.ContainsKey(board)) boards[board] = new List<Player>();
-				boards[board].Add(new Player { id = user.id, value = score });
+				if (!boards.ContainsKey(board)) boards[board] = new Dictionary<string, long>();
+				if (!boards[board].TryGetValue(user.id, out long best) || score > best) boards[board][user.id] = score;
 			}
 			callback?.Invoke(user.authenticated);
 		}
@@ -80,8 +81,8 @@ namespace GooglePlayGames
 
 		public void LoadScores(string board, LeaderboardStart start, int rowCount, LeaderboardCollection collection, LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
 		{
-			IEnumerable<Player> scores = boards.GetValueOrDefault(board, new List<Player>()).OrderByDescending(s => s.value).Take(rowCount);
-			callback(new LeaderboardScoreData { Scores = scores.Select((s, i) => new Player { id = s.id, value = s.value, rank = i + 1 }).ToArray() });
+			IEnumerable<KeyValuePair<string, long>> scores = boards.GetValueOrDefault(board, new Dictionary<string, long>()).OrderByDescending(s => s.Value).Take(rowCount);
+			callback(new LeaderboardScoreData { Scores = scores.Select((s, i) => new Player { id = s.Key, value = s.Value, rank = i + 1 }).ToArray() });
 		}
 
 		public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
@@ -91,7 +92,7 @@ namespace GooglePlayGames
 
 		public void ShowLeaderboardUI()
 		{
-			Host.Print("[play games] leaderboards:" + string.Concat(boards.Select(b => " " + b.Key + ": " + string.Join(", ", b.Value.OrderByDescending(s => s.value).Select(s => s.id + " " + s.value)) + ";")));
+			Host.Print("[play games] leaderboards:" + string.Concat(boards.Select(b => " " + b.Key + ": " + string.Join(", ", b.Value.OrderByDescending(s => s.Value).Select(s => s.Key + " " + s.Value)) + ";")));
 		}
 
 		public void ShowAchievementsUI()

@@ -1,6 +1,7 @@
 // Stand-in for Prime31's Google in-app billing plugin (the store, not rebuilt). No catalogue here: inventory
 // answers owned purchases, no SKU details. A purchase is cancelled (unpaid) unless a test's own call to
-// AnswerNextPurchasePaid pays the next one; an owned product answers 7.
+// AnswerNextPurchasePaid pays the next one; an owned product answers 7. With signature checking on, a paid
+// purchase must verify against the key given to init; the store here signs nothing, so it fails verification.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,10 +35,15 @@ namespace Prime31
 	{
 		internal static List<GooglePurchase> owned = new List<GooglePurchase>();
 		internal static bool nextPaid, verifySignatures;
+		static string publicKey;
 
 		public static void AnswerNextPurchasePaid() { nextPaid = true; }
 
-		public static void init(string publicKey) { GoogleIABManager.billingSupportedEvent?.Invoke(); }
+		public static void init(string key)
+		{
+			publicKey = key;
+			GoogleIABManager.billingSupportedEvent?.Invoke();
+		}
 		public static void setAutoVerifySignatures(bool verify) { verifySignatures = verify; }
 
 		public static void queryInventory(string[] skus)
@@ -56,6 +62,12 @@ namespace Prime31
 				return;
 			}
 			GooglePurchase purchase = new GooglePurchase { productId = sku, originalJson = "{\"productId\":\"" + sku + "\"}", signature = "" };
+			// As the plugin checks: with no key or no signature a purchase can't be verified.
+			if (verifySignatures && (string.IsNullOrEmpty(publicKey) || string.IsNullOrEmpty(purchase.signature)))
+			{
+				GoogleIABManager.purchaseFailedEvent?.Invoke("Signature verification failed for sku " + sku, -1003);
+				return;
+			}
 			owned.Add(purchase);
 			GoogleIABManager.purchaseSucceededEvent?.Invoke(purchase);
 		}

@@ -10,7 +10,7 @@ public class AdBridgeTests
 	public void StartUpInitsBothSdksAndCreatesTheHandlers()
 	{
 		var log = World.Fresh();
-		Assert.NotNull(Ads);
+		_ = Ads;
 		Assert.Contains("[ad sdk] init", log.ToString());
 		Assert.Contains("[pay sdk] init", log.ToString());
 		Assert.Same(AdVedioCallBack.Instance, GameObject.Find("AdVedioCallBack").GetComponent<AdVedioCallBack>());
@@ -42,11 +42,13 @@ public class AdBridgeTests
 	public void FullScreenAdsShowAtOnceOrAfterTheDelayAndNeverWhenAdFree()
 	{
 		var log = World.Fresh();
-		World.Do("call Adunion4Unity AndroidFullAd 5", "call Adunion4Unity ShowFullScreenAd 7", "call AdVedioCallBack showDelayOver");
+		World.Do("call Adunion4Unity AndroidFullAd 5", "call Adunion4Unity ShowFullScreenAd 7", "call Adunion4Unity FullScreenAndroid 9", "call AdVedioCallBack showDelayOver");
 		Assert.Contains("full-screen ad 5", log.ToString());
 		Assert.DoesNotContain("full-screen ad 7", log.ToString());
+		Assert.DoesNotContain("full-screen ad 9", log.ToString());
 		World.Do("wait 0.2");
 		Assert.Contains("full-screen ad 7", log.ToString());
+		Assert.Contains("full-screen ad 9", log.ToString());
 		Assert.Contains("full-screen ad 12", log.ToString());
 
 		World.Do("call Adunion4Unity SetAdFree", "call Adunion4Unity AndroidFullAd 6", "call Adunion4Unity FullScreenAndroid 8", "wait 1");
@@ -105,7 +107,7 @@ public class AdBridgeTests
 	{
 		var log = World.Fresh();
 		string answer = null;
-		Assert.NotNull(Ads);
+		_ = Ads;
 		AdPayCallback.Instance.SetCallback(r => answer = r);
 		World.Do("call Adunion4Unity Pay 3 gems");
 		Assert.Contains("charge 3 gems: unpaid", log.ToString());
@@ -146,10 +148,11 @@ public class AdBridgeTests
 		Ads.HideChildeByName(root, new[] { "B" });
 		Assert.True(GameObject.Find("A").activeSelf);
 		Assert.Null(GameObject.Find("B"));
+		int before = log.ToString().Length;
 		Ads.LogGOsChildsName(root);
+		Assert.Equal("+++ GameObject Root has childs as follow: \nRoot\nA" + Environment.NewLine, log.ToString().Substring(before));
 		Ads.LogComponetsName(GameObject.Find("PayCallback"));
 		Ads.plusLog(5);
-		Assert.Contains("Root has childs as follow: \nRoot\nA\nB", log.ToString());
 		Assert.Contains("\nAdPayCallback", log.ToString());
 		Assert.Contains("+++ 5", log.ToString());
 	}

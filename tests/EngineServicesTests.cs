@@ -15,6 +15,14 @@ public class EngineServicesTests
 		return service;
 	}
 
+	// The shop with the build's signature checking turned off through the patch config: the build ships no key,
+	// so only then can a paid answer register.
+	static GameEngineInAppPurchase UncheckedShop()
+	{
+		GameEnginePatch.Instance.plist.setBool("PurchaseDialog/Signature", false);
+		return Started(GameEngineInAppPurchase.Instance);
+	}
+
 	[Fact]
 	public void B1_SubmittedScoreLoadsAsThePlayersEntryWithName()
 	{
@@ -32,22 +40,33 @@ public class EngineServicesTests
 	}
 
 	[Fact]
-	public void Leaderboard_OneEntryAPlayer_NothingReportedWhenNotSignedIn()
+	public void LeaderboardKeepsThePlayersBest_AchievementsReported_NothingWhenNotSignedIn()
 	{
-		World.Fresh();
+		var log = World.Fresh();
 		GameEngineGameCenter center = Started(GameEngineGameCenter.Instance);
 		center.SubmitScore(50, 1);
 		center.SubmitScore(80, 1);
+		center.SubmitScore(30, 1);
 		center.LoadLeaderboardScores(config.iphone_gameCenterLeaderboardIDs[0], 10, 0, 0);
-		Assert.Equal("player1", Assert.Single(center.GetLeaderboardScores()).userID);
+		var entry = Assert.Single(center.GetLeaderboardScores());
+		Assert.Equal((1, 80), (entry.rank, entry.score));
+		center.UnlockAchievement(1);
+		center.UnlockAchievement("achievement_first_win");
+		center.SetGameProgress(3);
+		center.ShowAchievements();
+		Assert.Contains("achievements: achievement_champion 100; achievement_first_win 100; achievement_seasons_played 3;", log.ToString());
 
-		World.Fresh();
+		log = World.Fresh();
 		PlayGamesPlatform.playerId = null;
 		center = Started(GameEngineGameCenter.Instance);
 		center.SubmitScore(120, 0);
+		center.UnlockAchievement(0);
+		center.SetGameProgress(3);
+		center.ShowAchievements();
 		center.LoadLeaderboardScores(config.iphone_gameCenterLeaderboardID, 10, 0, 0);
 		Assert.Empty(center.GetLeaderboardScores());
 		Assert.Null(center.GetLocalPlayerName());
+		Assert.Contains("achievements:" + System.Environment.NewLine, log.ToString());
 	}
 
 	[Fact]
@@ -67,30 +86,35 @@ public class EngineServicesTests
 	}
 
 	[Fact]
-	public void B2_UnpaidPurchaseFails_PaidAdFreePurchaseTurnsAdsOffAndCounts()
+	public void B2_UnpaidOrUnverifiedPurchaseFails_PaidAdFreePurchaseTurnsAdsOffAndCounts()
 	{
 		var log = World.Fresh();
 		GameEngineInAppPurchase shop = Started(GameEngineInAppPurchase.Instance);
 		var failed = new List<string>();
 		GameEngineInAppPurchase.productFailedEvent += failed.Add;
 		Assert.True(shop.PurchaseProduct(0));
-		Assert.Equal(new[] { "noads" }, failed);
+		GoogleIAB.AnswerNextPurchasePaid();
+		Assert.True(shop.PurchaseProduct(0));
+		Assert.Equal(new[] { "noads", "noads" }, failed);
+		Assert.Contains("purchaseFailedEvent: Signature verification failed for sku noads", log.ToString());
 		Assert.False(GameEngineAds.Instance.adsDisabledPermanently);
+		Assert.Equal(0, shop.GetProductPurchaseCount("noads", null));
 
+		GameEnginePatch.Instance.plist.setBool("PurchaseDialog/Signature", false);
 		GoogleIAB.AnswerNextPurchasePaid();
 		Assert.True(shop.PurchaseProduct("noads"));
 		Assert.True(GameEngineAds.Instance.adsDisabledPermanently);
 		Assert.Equal(1, shop.GetProductPurchaseCount("noads", null));
 		Adunion4Unity.Instance.AndroidFullAd("5");
 		Assert.DoesNotContain("full-screen ad 5", log.ToString());
-		Assert.Single(failed);
+		Assert.Equal(2, failed.Count);
 	}
 
 	[Fact]
 	public void Purchase_AlreadyOwnedReQueriesInsteadOfFailing()
 	{
 		World.Fresh();
-		GameEngineInAppPurchase shop = Started(GameEngineInAppPurchase.Instance);
+		GameEngineInAppPurchase shop = UncheckedShop();
 		var failed = new List<string>();
 		var bought = new List<string>();
 		GameEngineInAppPurchase.productFailedEvent += failed.Add;
@@ -103,10 +127,10 @@ public class EngineServicesTests
 	}
 
 	[Fact]
-	public void Purchase_ConsumableCountsOnlyOnceConsumed()
+	public void Purchase_ConsumableCountsOnlyOnceConsumed_PauseReQueriesWhileNoProductList()
 	{
-		World.Fresh();
-		GameEngineInAppPurchase shop = Started(GameEngineInAppPurchase.Instance);
+		var log = World.Fresh();
+		GameEngineInAppPurchase shop = UncheckedShop();
 		shop.ConsumeProduct("coins");
 		Assert.Equal(0, shop.GetProductPurchaseCount("coins", null));
 		GoogleIAB.AnswerNextPurchasePaid();
@@ -115,6 +139,9 @@ public class EngineServicesTests
 		shop.RestorePurchases();
 		Assert.Equal(1, shop.GetProductPurchaseCount("coins", null));
 		Assert.False(GameEngineAds.Instance.adsDisabledPermanently);
+		int queries = log.ToString().Split("queryInventorySucceededEvent").Length;
+		World.Do("pause");
+		Assert.Equal(queries + 1, log.ToString().Split("queryInventorySucceededEvent").Length);
 	}
 
 	[Fact]

@@ -5,5 +5,7 @@ public static class GameEngineMisc {
 		foreach (Transform child in parent) {
 			GameObject.Destroy(child.gameObject);
 		}
+		// Destroyed objects stay until the frame's end: detached, they are no longer counted as children.
+		parent.DetachChildren();
 	}
 }

@@ -55,7 +55,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public T[] GetComponentsInChildren<T>() { return Host.Tree(this).SelectMany(g => g.components.OfType<T>()).ToArray(); }
+		public T[] GetComponentsInChildren<T>() { return Host.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray(); }
 
 		public static GameObject Find(string name)
 		{
@@ -80,7 +80,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
+		public override string name { get { return gameObject.name; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
 	}
@@ -95,6 +95,11 @@ namespace UnityEngine
 		{
 			SetParentQuiet(newParent);
 			Host.Wake(gameObject);
+		}
+
+		public void DetachChildren()
+		{
+			foreach (Transform child in children.ToList()) child.SetParentQuiet(null);
 		}
 
 		internal void SetParentQuiet(Transform newParent)
@@ -143,7 +148,7 @@ namespace UnityEngine
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began }
 
 	public struct Touch
 	{
@@ -161,7 +166,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }
 	}
 
@@ -190,6 +194,7 @@ namespace UnityEngine
 		public static float frameSeconds = 0.05f;
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Routine> routines = new List<Routine>();
+		static List<Object> doomed = new List<Object>();
 		static List<Touch> nextTouches = new List<Touch>();
 		static List<Action> messages = new List<Action>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
@@ -217,7 +222,6 @@ namespace UnityEngine
 
 		public static void Frame()
 		{
-			Time.deltaTime = frameSeconds;
 			Time.time += frameSeconds;
 			Time.realtimeSinceStartup += frameSeconds;
 			Input.touches = nextTouches;
@@ -233,6 +237,20 @@ namespace UnityEngine
 			foreach (Routine r in routines.ToList())
 			{
 				if (r.wakeAt <= Time.time + 0.0001f) Step(r);
+			}
+			DestroyDoomed();
+		}
+
+		/// <summary>The app goes to the background and comes back: OnApplicationPause(true), then (false), to each active behaviour that has it.</summary>
+		public static void Pause()
+		{
+			foreach (bool paused in new[] { true, false })
+			{
+				foreach (MonoBehaviour b in Behaviours())
+				{
+					MethodInfo m = Method(b.GetType(), "OnApplicationPause");
+					if (m != null && m.GetParameters().Length == 1) m.Invoke(b, new object[] { paused });
+				}
 			}
 		}
 
@@ -253,6 +271,7 @@ namespace UnityEngine
 			foreach (GameObject g in objects) g.destroyed = true;
 			objects.Clear();
 			routines.Clear();
+			doomed.Clear();
 			messages.Clear();
 			nextTouches.Clear();
 			Input.touches.Clear();
@@ -308,7 +327,8 @@ namespace UnityEngine
 			return objects.Where(g => g.transform.parent == null).ToList().SelectMany(Tree);
 		}
 
-		internal static IEnumerable<GameObject> Tree(GameObject root)
+		/// <summary>The object and all below it, inactive ones too, depth first.</summary>
+		public static IEnumerable<GameObject> Tree(GameObject root)
 		{
 			yield return root;
 			foreach (Transform child in root.transform.children.ToList())
@@ -331,7 +351,17 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Destroy(Object obj)
+		/// <summary>Destroy takes effect at the end of the frame, as in Unity: until then the object stays where it is.</summary>
+		internal static void Destroy(Object obj) { doomed.Add(obj); }
+
+		static void DestroyDoomed()
+		{
+			List<Object> due = doomed;
+			doomed = new List<Object>();
+			foreach (Object obj in due) DestroyNow(obj);
+		}
+
+		static void DestroyNow(Object obj)
 		{
 			if (obj is Component c && !(obj is Transform))
 			{
@@ -361,9 +391,8 @@ namespace UnityEngine
 				if (!(pair.Key is Component) || pair.Key is Transform) continue;
 				for (Type t = pair.Key.GetType(); t != typeof(Component); t = t.BaseType)
 				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 					{
-						if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 						object value = f.GetValue(pair.Key);
 						if (value is Delegate || value is Events.UnityEventBase) continue;
 						if (value is Object o && map.ContainsKey(o)) value = map[o];
@@ -393,9 +422,6 @@ namespace UnityEngine
 			return copy;
 		}
 	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class SerializeField : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute { }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI, events and audio (part of the Unity host, not rebuilt): the members the game
 // scripts call. A Button's submit runs its onClick; audio prints what it plays.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -60,7 +61,7 @@ namespace UnityEngine.UI
 
 	public struct Navigation
 	{
-		public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+		public Selectable selectOnDown, selectOnRight;
 	}
 
 	public class Selectable : MonoBehaviour
@@ -93,7 +94,6 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : MonoBehaviour
 	{
 		public static EventSystem current;
-		void Awake() { current = this; }
 	}
 
 	public class BaseEventData
@@ -114,7 +114,8 @@ namespace UnityEngine.EventSystems
 
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
-			T[] handlers = target.GetComponents<T>();
+			// Only active, enabled components receive the event.
+			T[] handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || (b.enabled && b.gameObject.activeInHierarchy)).ToArray();
 			foreach (T handler in handlers) functor(handler, eventData);
 			return handlers.Length > 0;
 		}
