@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using System.Linq;
 using SimpleJSONMoehre;
 
-// The player's choices and the shipped seasons and game modes; per season and game mode the running flag, team and last
-// played season are kept in GameEngineStorage under "Season.<name>." (ResetSeason removes them with SeasonManager's values).
+// The player's choices and the shipped seasons and game modes. Per season and game mode the running flag, the team and
+// the last played season are kept in GameEngineStorage; a season's values under "Season.<name>.", which ResetSeason
+// removes together with SeasonManager's values.
 public class PlayerProfile : GameEngineSingleton<PlayerProfile>
 {
     public List<SeasonDefinition> seasonDefinitions = SeasonData.Seasons();
@@ -15,20 +15,74 @@ public class PlayerProfile : GameEngineSingleton<PlayerProfile>
     public bool demo;
     public string returnToMenuAfterGame;
 
-    public static Plist Storage { get { return GameEngineSingleton<GameEngineStorage>.Instance.plist; } }
-    public static void Save() { GameEngineSingleton<GameEngineStorage>.Instance.Save(); }
-    public static string Key(SeasonDefinition season, string key) { return "Season." + season.seasonName + "." + key; }
+    public static Plist Storage
+    {
+        get
+        {
+            return GameEngineSingleton<GameEngineStorage>.Instance.plist;
+        }
+    }
 
-    public bool IsSeasonRunning(SeasonDefinition season) { return Storage.getBool(Key(season, "Running"), false); }
-    public void SetSeasonRunning(SeasonDefinition season, bool running) { Storage.setBool(Key(season, "Running"), running); Save(); }
+    public static void Save()
+    {
+        GameEngineSingleton<GameEngineStorage>.Instance.Save();
+    }
 
-    public int GetSeasonTeam(SeasonDefinition season, GameModeDefinition gameMode) { return Storage.getInt(Key(season, "Team." + gameMode.seasonsMenuTitle), 0); }
-    public void SetSeasonTeam(SeasonDefinition season, GameModeDefinition gameMode, TeamDefinition team) { Storage.setInt(Key(season, "Team." + gameMode.seasonsMenuTitle), team.uniqueId); Save(); }
+    // The storage key of a season's value.
+    public static string Key(SeasonDefinition season, string key)
+    {
+        return "Season." + season.seasonName + "." + key;
+    }
 
-    public TeamDefinition GetTeamByUniqueId(int id) { return seasonDefinitions.SelectMany(s => s.teams).FirstOrDefault(t => t.uniqueId == id); }
+    public bool IsSeasonRunning(SeasonDefinition season)
+    {
+        return Storage.getBool(Key(season, "Running"), false);
+    }
 
-    public string GetLastPlayedSeason(GameModeDefinition gameMode) { return Storage.getString("LastSeason." + gameMode.seasonsMenuTitle, null); }
-    public void SetLastPlayedSeason(SeasonDefinition season, GameModeDefinition gameMode) { Storage.setString("LastSeason." + gameMode.seasonsMenuTitle, season.seasonName); Save(); }
+    public void SetSeasonRunning(SeasonDefinition season, bool running)
+    {
+        Storage.setBool(Key(season, "Running"), running);
+        Save();
+    }
 
-    public void ResetSeason(SeasonDefinition season) { Storage.removePrefix(Key(season, "")); }
+    // The uniqueId of the season's team in the game mode, 0 for none.
+    public int GetSeasonTeam(SeasonDefinition season, GameModeDefinition gameMode)
+    {
+        return Storage.getInt(Key(season, "Team." + gameMode.seasonsMenuTitle), 0);
+    }
+
+    public void SetSeasonTeam(SeasonDefinition season, GameModeDefinition gameMode, TeamDefinition team)
+    {
+        Storage.setInt(Key(season, "Team." + gameMode.seasonsMenuTitle), team.uniqueId);
+        Save();
+    }
+
+    public TeamDefinition GetTeamByUniqueId(int uniqueId)
+    {
+        foreach (SeasonDefinition season in seasonDefinitions)
+        {
+            foreach (TeamDefinition team in season.teams)
+            {
+                if (team.uniqueId == uniqueId)
+                    return team;
+            }
+        }
+        return null;
+    }
+
+    public string GetLastPlayedSeason(GameModeDefinition gameMode)
+    {
+        return Storage.getString("LastSeason." + gameMode.seasonsMenuTitle, null);
+    }
+
+    public void SetLastPlayedSeason(SeasonDefinition season, GameModeDefinition gameMode)
+    {
+        Storage.setString("LastSeason." + gameMode.seasonsMenuTitle, season.seasonName);
+        Save();
+    }
+
+    public void ResetSeason(SeasonDefinition season)
+    {
+        Storage.removePrefix(Key(season, ""));
+    }
 }

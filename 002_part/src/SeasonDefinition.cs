@@ -16,8 +16,24 @@ public class SeasonDefinition
     public Sprite spriteLogo = new Sprite();
     public int videosToUnlock;
 
-    public bool IsLocked() { return RequiresVideoWatchToUnlock(); }
-    public bool RequiresVideoWatchToUnlock() { return GetVideosToWatchLeft() > 0; }
-    public int GetVideosToWatchLeft() { return Math.Max(0, videosToUnlock - PlayerProfile.Storage.getInt("Videos." + seasonName, 0)); }
-    public void IncWatchedVideos() { PlayerProfile.Storage.addInt("Videos." + seasonName, 1); PlayerProfile.Save(); }
+    public bool IsLocked()
+    {
+        return RequiresVideoWatchToUnlock();
+    }
+
+    public bool RequiresVideoWatchToUnlock()
+    {
+        return GetVideosToWatchLeft() > 0;
+    }
+
+    public int GetVideosToWatchLeft()
+    {
+        return Math.Max(0, videosToUnlock - PlayerProfile.Storage.getInt("Videos." + seasonName, 0));
+    }
+
+    public void IncWatchedVideos()
+    {
+        PlayerProfile.Storage.addInt("Videos." + seasonName, 1);
+        PlayerProfile.Save();
+    }
 }

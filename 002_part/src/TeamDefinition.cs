@@ -10,13 +10,26 @@ public class TeamDefinition
     public int uniqueId;
     public Sprite logo = new Sprite();
     public int videosToUnlock;
-    public int games, won, draws, lost, points, rankRelative;
+    public int games;
+    public int won;
+    public int draws;
+    public int lost;
+    public int points;
+    public int rankRelative;
 
-    // True for a team unlocked by videos that is still locked (locked) or already unlocked (unlocked).
+    // For a team that videos unlock: locked while too few were watched, else unlocked; false for every other team.
     public bool RequiresVideoWatchToUnlock(bool locked, bool unlocked)
     {
-        return videosToUnlock > 0 && (PlayerProfile.Storage.getInt("Videos.Team." + uniqueId, 0) < videosToUnlock ? locked : unlocked);
+        if (videosToUnlock <= 0)
+            return false;
+        if (PlayerProfile.Storage.getInt("Videos.Team." + uniqueId, 0) < videosToUnlock)
+            return locked;
+        return unlocked;
     }
 
-    public void IncWatchedVideos() { PlayerProfile.Storage.addInt("Videos.Team." + uniqueId, 1); PlayerProfile.Save(); }
+    public void IncWatchedVideos()
+    {
+        PlayerProfile.Storage.addInt("Videos.Team." + uniqueId, 1);
+        PlayerProfile.Save();
+    }
 }
