@@ -291,8 +291,7 @@ public class SeasonManager : GameEngineSingleton<SeasonManager>
         List<KnockoutSlot> openTies = new List<KnockoutSlot>();
         foreach (KnockoutSlot slot in StageSlots(season))
         {
-            bool decided = HasWonTie(season, slot, StorageKey.KOWinsLeft) || HasWonTie(season, slot, StorageKey.KOWinsRight);
-            if (SlotTeams(season, slot).right != null && !decided)
+            if (SlotTeams(season, slot).right != null && TieWinner(season, slot) == null)
                 openTies.Add(slot);
         }
         return openTies;
