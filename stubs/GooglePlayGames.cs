@@ -1,5 +1,6 @@
 // Stand-in for the Google Play Games plugin (Google's sign-in and leaderboard service, not rebuilt): the
-// host's account signs in; each leaderboard keeps each player's best score, in memory; UIs print.
+// host's account signs in; each leaderboard keeps each player's best score, in memory (the Social
+// collection, the player's friends, holds only the player: the stand-in knows no friends); UIs print.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,7 @@ using UnityEngine.SocialPlatforms;
 namespace GooglePlayGames.BasicApi
 {
 	public enum LeaderboardStart { TopScores }
-	public enum LeaderboardCollection { Social }
+	public enum LeaderboardCollection { Public, Social }
 	public enum LeaderboardTimeSpan { AllTime }
 
 	public class LeaderboardScoreData
@@ -81,8 +82,8 @@ namespace GooglePlayGames
 
 		public void LoadScores(string board, LeaderboardStart start, int rowCount, LeaderboardCollection collection, LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
 		{
-			IEnumerable<KeyValuePair<string, long>> scores = boards.GetValueOrDefault(board, new Dictionary<string, long>()).OrderByDescending(s => s.Value).Take(rowCount);
-			callback(new LeaderboardScoreData { Scores = scores.Select((s, i) => new Player { id = s.Key, value = s.Value, rank = i + 1 }).ToArray() });
+			IEnumerable<Player> scores = boards.GetValueOrDefault(board, new Dictionary<string, long>()).OrderByDescending(s => s.Value).Select((s, i) => new Player { id = s.Key, value = s.Value, rank = i + 1 });
+			callback(new LeaderboardScoreData { Scores = scores.Where(s => collection == LeaderboardCollection.Public || s.id == user.id).Take(rowCount).ToArray() });
 		}
 
 		public void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)

@@ -70,6 +70,24 @@ public class EngineServicesTests
 	}
 
 	[Fact]
+	public void Leaderboard_TopScoresAreEveryones_FriendsScoresRankAmongFriends()
+	{
+		World.Fresh();
+		GameEngineGameCenter center = Started(GameEngineGameCenter.Instance);
+		PlayGamesPlatform.playerId = "rival";
+		Social.localUser.Authenticate(success => { });
+		center.SubmitScore(300, 0);
+		PlayGamesPlatform.playerId = "player1";
+		Social.localUser.Authenticate(success => { });
+		center.SubmitScore(250, 0);
+		center.LoadLeaderboardScores(config.iphone_gameCenterLeaderboardID, 10, 0, 0);
+		Assert.Equal(new[] { "rival", "player1" }, center.GetLeaderboardScores().ConvertAll(entry => entry.userID));
+		center.LoadLeaderboardScores(config.iphone_gameCenterLeaderboardID, 0, 10, 0);
+		var friend = Assert.Single(center.GetLeaderboardScores());
+		Assert.Equal((1, "player1", 250), (friend.rank, friend.userID, friend.score));
+	}
+
+	[Fact]
 	public void Leaderboard_AmazonAnswerReplacesThePlayersEntry()
 	{
 		var log = World.Fresh();

@@ -144,7 +144,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter> {
 	#if UNITY_IPHONE
 		GameCenterBinding.fetchLocalPlayerScoresAndRanksForLeaderboard(GameCenterLeaderboardTimeScope.AllTime, amountTopScores, leaderboardID);
 	#elif UNITY_ANDROID
-		PlayGamesPlatform.Instance.LoadScores(leaderboardID, LeaderboardStart.TopScores, (amountFriends > 0 )? amountFriends : amountTopScores, LeaderboardCollection.Social, LeaderboardTimeSpan.AllTime, (LeaderboardScoreData result) => {
+		PlayGamesPlatform.Instance.LoadScores(leaderboardID, LeaderboardStart.TopScores, (amountFriends > 0 )? amountFriends : amountTopScores, (amountFriends > 0 )? LeaderboardCollection.Social : LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (LeaderboardScoreData result) => {
 			OnLeaderboardScoresLoaded(result);
 		});
 		if(amazonGameCircleManager!= null) {
@@ -162,7 +162,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter> {
 			leaderboardScores = new List<GameEngineLeaderboardScore>();
 		}
 
-		if (_amountFriends == 0) {
+		if (_amountTopScores > 0 || _amountFriends > 0) {
 			for (i = 0; i < scoreData.Scores.Length; i++) {
 				IScore score = scoreData.Scores[i];
 
