@@ -262,219 +262,114 @@ public class Adunion4Unity
 
 	public string DealText(string s) {
 		Debug.Log ("+++ Text +++" + s);
-		string ss = s;
-		uint style = ComputeStringHash (s);
-		switch (style) {
-		case 4248280209: 
-			if (s.Equals ("SEASONS")) {
-				ss = "季赛";
-			}
+		string text = s;
+		switch (s) {
+		case "SEASONS":
+			text = "季赛";
 			break;
-
-		case 1141905996: 
-			if (s.Equals ("Russia")) {
-				ss = "俄罗斯";
-			}
+		case "Russia":
+			text = "俄罗斯";
 			break;
-
-			case 403859619:
-			if (s.Equals ("FRANCE 2016")) {
-				ss = "2016欧洲杯";
-			}
+		case "FRANCE 2016":
+			text = "2016欧洲杯";
 			break;
-
-			case 3423607294:
-			if (s.Equals ("Croatia")) {
-				ss = "克罗地亚";
-			}
+		case "Croatia":
+			text = "克罗地亚";
 			break;
-
-			case 2623026048:
-			if (s.Equals ("Romania")) {
-				ss = "罗马尼亚";
-			}
+		case "Romania":
+			text = "罗马尼亚";
 			break;
-
-		case 3597014320:
-			if (s.Equals ("Austria")) {
-				ss = "奥地利";
-			}
+		case "Austria":
+			text = "奥地利";
 			break;
-
-			case 3401455862:
-			if (s.Equals ("Belgium")) {
-				ss = "比利时";
-			}
+		case "Belgium":
+			text = "比利时";
 			break;
-
-			case 2066631610:
-			if (s.Equals ("France")) {
-				ss = "法国";
-			}
+		case "France":
+			text = "法国";
 			break;
-
-			case 646750087:
-			if (s.Equals ("Portugal")) {
-				ss = "葡萄牙";
-			}
+		case "Portugal":
+			text = "葡萄牙";
 			break;
-			case 196234223:
-			if (s.Equals ("Turkey")) {
-				ss = "土耳其";
-			}
+		case "Turkey":
+			text = "土耳其";
 			break;
-
-			case 2728981162:
-			if (s.Equals ("England")) {
-				ss = "英格兰";
-			}
+		case "England":
+			text = "英格兰";
 			break;
-
-			case 360241948:
-			if (s.Equals ("Ireland")) {
-				ss = "爱尔兰";
-			}
+		case "Ireland":
+			text = "爱尔兰";
 			break;
-
-			case 1047090693:
-			if (s.Equals ("Poland")) {
-				ss = "波兰";
-			}
+		case "Poland":
+			text = "波兰";
 			break;
-
-			case 463047147:
-			if (s.Equals ("Wales")) {
-				ss = "威尔士";
-			}
+		case "Wales":
+			text = "威尔士";
 			break;
-
-			case 3495515849:
-			if (s.Equals ("Slovakia")) {
-				ss = "斯洛伐克";
-			}
+		case "Slovakia":
+			text = "斯洛伐克";
 			break;
-
-			case 3757789148:
-			if (s.Equals ("Northern Ireland")) {
-				ss = "北爱尔兰";
-			}
+		case "Northern Ireland":
+			text = "北爱尔兰";
 			break;
-
-			case 2588220928:
-			if (s.Equals ("Czech Republic")) {
-				ss = "捷克";
-			}
+		case "Czech Republic":
+			text = "捷克";
 			break;
-
-			case 3228276045:
-			if (s.Equals ("Sweden")) {
-				ss = "瑞典";
-			}
+		case "Sweden":
+			text = "瑞典";
 			break;
-
-			case 3313945989:
-			if (s.Equals ("Iceland")) {
-				ss = "冰岛";
-			}
+		case "Iceland":
+			text = "冰岛";
 			break;
-
-			case 3530880446:
-			if (s.Equals ("QUICK GAME")) {
-				ss = "快速比赛";
-			}
+		case "QUICK GAME":
+			text = "快速比赛";
 			break;
-
-			case 641535102:
-			if (s.Equals ("Germany")) {
-				ss = "德国";
-			}
+		case "Germany":
+			text = "德国";
 			break;
-
-
-			case 3266824631:
-			if (s.Equals ("TRAINING")) {
-				ss = "教程";
-			}
+		case "TRAINING":
+			text = "教程";
 			break;
-
-			case 873852940:
-			if (s.Equals ("Italy")) {
-				ss = "意大利";
-			}
+		case "Italy":
+			text = "意大利";
 			break;
-
-			case 1507729657:
-			if (s.Equals ("LEAGUES")) {
-				ss = "联赛";
-			}
+		case "LEAGUES":
+			text = "联赛";
 			break;
-
-			case 2613834018:
-			if (s.Equals ("Switzerland")) {
-				ss = "瑞士";
-			}
+		case "Switzerland":
+			text = "瑞士";
 			break;
-
-			case 2988836308:
-			if (s.Equals ("SHOOTOUT")) {
-				ss = "点球大战";
-			}
+		case "SHOOTOUT":
+			text = "点球大战";
 			break;
-
-			case 3872515054:
-			if (s.Equals ("Spain")) {
-				ss = "西班牙";
-			}
+		case "Spain":
+			text = "西班牙";
 			break;
-
-			case 3515113089:
-			if (s.Equals ("Hungary")) {
-				ss = "匈牙利";
-			}
+		case "Hungary":
+			text = "匈牙利";
 			break;
-
-			case 3388084811:
-			if (s.Equals ("Albania")) {
-				ss = "阿尔巴尼亚";
-			}
+		case "Albania":
+			text = "阿尔巴尼亚";
 			break;
-
-			case 3893097142:
-			if (s.Equals ("Ukraine")) {
-				ss = "乌克兰";
-			}
+		case "Ukraine":
+			text = "乌克兰";
 			break;
 		}
 		if (s.Contains("Complete the levels as fast as possible."))
-			ss = "尽量在最短时间内完成关卡。\n拿球，射门，再拿球······\n没射进的球，每个加5秒";
+			text = "尽量在最短时间内完成关卡。\n拿球，射门，再拿球······\n没射进的球，每个加5秒";
 		if (s.Contains("PLAY SEASONS ALL AROUND THE WORLD"))
-			ss = "         体验世界各地的季赛";
+			text = "         体验世界各地的季赛";
 		if (s.Contains("CONNECT UP TO 4 GAME"))
-			ss = "         和AI进行四场连续的比赛";
+			text = "         和AI进行四场连续的比赛";
 		if (s.Contains("WHO WINS THE MOST MATCHES AGAINST THE AI"))
-			ss = "         看看你和小伙伴谁能打败AI最多次";
+			text = "         看看你和小伙伴谁能打败AI最多次";
 		if (s.Contains("SKILL") && s.Contains("GAME"))
-			ss = "技巧\n训练";
+			text = "技巧\n训练";
 		if (s.Contains("PARTY") && s.Contains("MODE"))
-			ss = "聚会\n模式";
+			text = "聚会\n模式";
 		if (s.Contains("Exit Stickman Soccer 2016?"))
-			ss = "Exit 2019 Footbal Fun?";
-		return ss;
-	}
-
-	uint ComputeStringHash(string s)
-	{
-		uint hash = 0;
-
-		if (s != null)
-		{
-			hash = 2166136261;
-
-			for (int i = 0; i < s.Length; i++)
-				hash = (s[i] ^ hash) * 16777619;
-		}
-
-		return hash;
+			text = "Exit 2019 Footbal Fun?";
+		return text;
 	}
 
 	public string curIconName = "";
