@@ -3,7 +3,7 @@ using System;
 
 public class Adunion4Unity
 {
-	private readonly string AdndroidAdPackageName = "com.offsdkcallnov.UnityCallOffNov";
+	private readonly string AndroidAdClassName = "com.offsdkcallnov.UnityCallOffNov";
 	private readonly string UnityPlayerName = "com.unity3d.player.UnityPlayer";
 	private readonly string AndroidPayClassName = "paycom.paynovoff.PayCallNovOff";
 
@@ -42,7 +42,7 @@ public class Adunion4Unity
 	{
 		#if UNITY_ANDROID && !UNITY_EDITOR
 		if (mAndroidAdClass == null)
-			mAndroidAdClass = new AndroidJavaClass(AdndroidAdPackageName);
+			mAndroidAdClass = new AndroidJavaClass(AndroidAdClassName);
 
 		if (mAndroidPayClass == null)
 			mAndroidPayClass = new AndroidJavaClass(AndroidPayClassName);
@@ -160,8 +160,8 @@ public class Adunion4Unity
 	}
 
 	public long getFakeServerTime() {
-		System.DateTime  time = new System.DateTime(1970,1,1);
-		return (System.DateTime.Now - time).Ticks/10000000;
+		System.DateTime  epoch = new System.DateTime(1970,1,1);
+		return (System.DateTime.Now - epoch).Ticks/TimeSpan.TicksPerSecond;
 	}
 
 	public void Toast(string msg) {
@@ -202,9 +202,9 @@ public class Adunion4Unity
 			if (Input.GetTouch (0).phase == TouchPhase.Began) {
 				float x = Input.GetTouch (0).position.x;
 				float y = Input.GetTouch (0).position.y;
-				bool flag = mAndroidAdClass.CallStatic<bool> ("checkVideoIconClick", x, y);
-				Debug.Log ("+++ CheckInVideoIconArea : x: "+x+" y: "+y+"flag: "+flag);
-				return flag;
+				bool isOnIcon = mAndroidAdClass.CallStatic<bool> ("checkVideoIconClick", x, y);
+				Debug.Log ("+++ CheckInVideoIconArea : x: "+x+" y: "+y+"flag: "+isOnIcon);
+				return isOnIcon;
 			}
 		}
 		return false;
@@ -216,11 +216,11 @@ public class Adunion4Unity
 	}
 
 	public void LogGOsChildsName(GameObject go) {
-		Transform[] gos = go.GetComponentsInChildren<Transform> ();
+		Transform[] children = go.GetComponentsInChildren<Transform> ();
 
 		String value = "+++ GameObject " + go.name + " has childs as follow: ";
 
-		foreach(Transform t in gos) {
+		foreach(Transform t in children) {
 			value += "\n" + t.name;
 		}
 
@@ -228,10 +228,10 @@ public class Adunion4Unity
 	}
 
 	public void HideChildeByName(GameObject go, string[] names) {
-		Transform[] gos = go.GetComponentsInChildren<Transform> ();
+		Transform[] children = go.GetComponentsInChildren<Transform> ();
 
 		String value = "+++ GameObject " + go.name + " has childs as follow: ";
-		foreach(Transform t in gos) {
+		foreach(Transform t in children) {
 			for (int i = 0; i < names.Length; i++) {
 				if (names[i] == t.name) {
 					t.gameObject.SetActive(false);
@@ -245,11 +245,11 @@ public class Adunion4Unity
 	}
 
 	public void LogComponetsName(GameObject go) {
-		UnityEngine.Component[] gos = go.GetComponents<UnityEngine.Component> ();
+		UnityEngine.Component[] components = go.GetComponents<UnityEngine.Component> ();
 
 		String value = "+++ GameObject " + go.name + " has components as follow: ";
 
-		foreach(UnityEngine.Component t in gos) {
+		foreach(UnityEngine.Component t in components) {
 			value += "\n" + t.GetType();
 		}
 
@@ -373,9 +373,9 @@ public class Adunion4Unity
 	}
 
 	public string curIconName = "";
-	public void FullScreenAndroid (string order)
+	public void FullScreenAndroid (string type)
 	{
-		this.ShowFullScreenAd (order);
+		this.ShowFullScreenAd (type);
 	}
 
 	public bool CheckNotInPopupIconArea() {
@@ -385,9 +385,9 @@ public class Adunion4Unity
 			if (Input.GetTouch (0).phase == TouchPhase.Began) {
 				float x = Input.GetTouch (0).position.x;
 				float y = Input.GetTouch (0).position.y;
-				bool flag = mAndroidAdClass.CallStatic<bool> ("checkVideoIconClick", x, y);
-				Debug.Log ("+++ CheckInVideoIconArea : x: " + x + " y: " + y + "flag: " + flag);
-				return !flag;
+				bool isOnIcon = mAndroidAdClass.CallStatic<bool> ("checkVideoIconClick", x, y);
+				Debug.Log ("+++ CheckInVideoIconArea : x: " + x + " y: " + y + "flag: " + isOnIcon);
+				return !isOnIcon;
 			}
 		}
 		return false;
