@@ -32,7 +32,7 @@ public class AdVedioCallBack : MonoBehaviour
 		// Only the result "1" counts as success; any other non-empty text that is not a number
 		// makes int.Parse throw. The callback is cleared after it runs, so one reward is paid per
 		// callback.
-		if (!string.IsNullOrEmpty(result) && (int)int.Parse(result) == 1) {
+		if (!string.IsNullOrEmpty(result) && int.Parse(result) == 1) {
 			//如果成功
 			Debug.Log ("+++AdVedioCallBack");
 			if (callback != null) {

@@ -95,7 +95,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter> {
 			Social.ReportScore(score, leaderboardID, (bool success) => {});
 		}
 		if (amazonGameCircleManager != null) {
-			amazonGameCircleManager.SubmitScore(leaderboardID, (long)score);
+			amazonGameCircleManager.SubmitScore(leaderboardID, score);
 		}
 		#endif
 	}
@@ -175,7 +175,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter> {
 						leaderboardScores.Remove(playerScore);
 					}
 
-					playerScore = new GameEngineLeaderboardScore((int)score.rank, score.userID, (int)score.value);
+					playerScore = new GameEngineLeaderboardScore(score.rank, score.userID, (int)score.value);
 
 					leaderboardScores.Add(playerScore);
 				}
@@ -241,7 +241,7 @@ public class GameEngineGameCenter : GameEngineSingleton<GameEngineGameCenter> {
 				leaderboardScores.Remove(amazonScore);
 			}
 
-			amazonScore = new GameEngineLeaderboardScore((int)score.rank, score.playerId, score.playerAlias, (int)score.score);
+			amazonScore = new GameEngineLeaderboardScore(score.rank, score.playerId, score.playerAlias, (int)score.score);
 			leaderboardScores.Add(amazonScore);
 
 			GameEngine.localUserNickName = score.playerAlias;
