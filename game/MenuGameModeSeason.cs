@@ -238,35 +238,35 @@ public class MenuGameModeSeason : Menu
         }
         // Rank arrows appear only after round 2, since earlier rounds have no earlier rank to
         // compare with.
-        bool showRelativeChange = (GameEngineSingleton<SeasonManager>.Instance.loadSeasonValue(selectedSeason, SeasonManager.StorageKey.SeasonRound) > 2) ? true : false;
+        bool showRelativeChange = (GameEngineSingleton<SeasonManager>.Instance.loadSeasonValue(selectedSeason, SeasonManager.StorageKey.SeasonRound) > 2);
 
         
         int rank = 1;
         int index = 0;
         int currgroup = 1;
-        PanelRoundTableEntry gt;
+        PanelRoundTableEntry groupEntry;
         foreach (TeamDefinition team in teams)
         {
             //------ test if new group is reached and we need to make a group entry
             if (hasGroups && index++ % 4 == 0)
             {
-                gt = (GameObject.Instantiate(prefabRoundTableEntry.gameObject) as GameObject).GetComponent<PanelRoundTableEntry>();
+                groupEntry = (GameObject.Instantiate(prefabRoundTableEntry.gameObject) as GameObject).GetComponent<PanelRoundTableEntry>();
 
-                gt.GetComponent<Image>().sprite = null;
+                groupEntry.GetComponent<Image>().sprite = null;
                 
-                gt.GetComponent<LayoutElement>().minHeight = 30;
-                gt.GetComponent<LayoutElement>().preferredHeight = 30;
-                gt.imageLogo.enabled = false;
+                groupEntry.GetComponent<LayoutElement>().minHeight = 30;
+                groupEntry.GetComponent<LayoutElement>().preferredHeight = 30;
+                groupEntry.imageLogo.enabled = false;
 
-                gt.labelTeam.text = "GROUP " + currgroup++;
-                gt.labelGames.text = string.Empty;
-                gt.labelWin.text = string.Empty;
-                gt.labelLoss.text = string.Empty;
-                gt.labelDraw.text = string.Empty;
-                gt.labelPoints.text = string.Empty;
+                groupEntry.labelTeam.text = "GROUP " + currgroup++;
+                groupEntry.labelGames.text = string.Empty;
+                groupEntry.labelWin.text = string.Empty;
+                groupEntry.labelLoss.text = string.Empty;
+                groupEntry.labelDraw.text = string.Empty;
+                groupEntry.labelPoints.text = string.Empty;
 
-                gt.transform.SetParent(panelRoundTableContent, false);
-                gt.imageRank.enabled = false;
+                groupEntry.transform.SetParent(panelRoundTableContent, false);
+                groupEntry.imageRank.enabled = false;
                 rank = 1;
             }
 
@@ -500,13 +500,13 @@ public class MenuGameModeSeason : Menu
     public void RebuildSeason()
     {
         // set navigation
-        Navigation n = scrollViewSeasons.GetComponent<Selectable>().navigation;
-        n.selectOnRight = scrollViewSeasonInfo.GetComponent<Selectable>();
-        scrollViewSeasons.GetComponent<Selectable>().navigation = n;
+        Navigation navigation = scrollViewSeasons.GetComponent<Selectable>().navigation;
+        navigation.selectOnRight = scrollViewSeasonInfo.GetComponent<Selectable>();
+        scrollViewSeasons.GetComponent<Selectable>().navigation = navigation;
 
-        n = buttonNext.GetComponent<Selectable>().navigation;
-        n.selectOnDown = scrollViewSeasonInfo.GetComponent<Selectable>();
-        buttonNext.GetComponent<Selectable>().navigation = n;
+        navigation = buttonNext.GetComponent<Selectable>().navigation;
+        navigation.selectOnDown = scrollViewSeasonInfo.GetComponent<Selectable>();
+        buttonNext.GetComponent<Selectable>().navigation = navigation;
 
         // A season locked behind videos is checked first, so the unlock panel takes precedence
         // over any running-season state.
@@ -648,13 +648,13 @@ public class MenuGameModeSeason : Menu
             buttonLabelNext.text = "START SEASON";
 
             // set navigation
-            n = scrollViewSeasons.GetComponent<Selectable>().navigation;
-            n.selectOnRight = scrollViewTeams.GetComponent<Selectable>();
-            scrollViewSeasons.GetComponent<Selectable>().navigation = n;
+            navigation = scrollViewSeasons.GetComponent<Selectable>().navigation;
+            navigation.selectOnRight = scrollViewTeams.GetComponent<Selectable>();
+            scrollViewSeasons.GetComponent<Selectable>().navigation = navigation;
 
-            n = buttonNext.GetComponent<Selectable>().navigation;
-            n.selectOnDown = scrollViewTeams.GetComponent<Selectable>();
-            buttonNext.GetComponent<Selectable>().navigation = n;
+            navigation = buttonNext.GetComponent<Selectable>().navigation;
+            navigation.selectOnDown = scrollViewTeams.GetComponent<Selectable>();
+            buttonNext.GetComponent<Selectable>().navigation = navigation;
 
 
             panelSeasonInfo.gameObject.SetActive(false);
