@@ -289,13 +289,13 @@ public class MenuGameModeSeason : Menu
             {
                 newEntry.imageRank.enabled = true;
                 newEntry.imageRank.sprite = spriteRankUp;
-                newEntry.imageRank.color = new Color(0.0f, 1.0f, 0.0f, 1.0f);
+                newEntry.imageRank.color = Color.green;
             }
             else if (showRelativeChange && team.rankRelative < 0)
             {
                 newEntry.imageRank.enabled = true;
                 newEntry.imageRank.sprite = spriteRankDown;
-                newEntry.imageRank.color = new Color(1.0f, 0.0f, 0.0f, 1.0f);
+                newEntry.imageRank.color = Color.red;
             }
             else
             {
@@ -422,7 +422,7 @@ public class MenuGameModeSeason : Menu
                 // Nodes holding the selected team are tinted yellow; nodes without teams are
                 // greyed and half transparent; all others stay white.
                 pkn.GetComponent<Image>().color = (tdL == selectedTeam || tdR == selectedTeam) ? new Color(1.0f, 1.0f, 0.627451f, 1.0f) :
-                    (flagmatchdone ? new Color(0.627451f, 0.627451f, 0.627451f, 0.78431374f) : new Color(1.0f, 1.0f, 1.0f, 1.0f));
+                    (flagmatchdone ? new Color(0.627451f, 0.627451f, 0.627451f, 0.78431374f) : Color.white);
             }
 
         if (panelKnockoutNodeFinalLogo != null)     //final logo
